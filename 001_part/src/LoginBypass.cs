@@ -61,7 +61,7 @@ public class LoginBypass : MonoBehaviour
         if (response.IsSuccess)
         {
             errorLabel.gameObject.SetActive(false);
-            ObscuredPrefs.Set("RefreshToken", response.data.refreshToken);
+            PlayerPrefs.SetString("RefreshToken", response.data.refreshToken);
             // The token is set before the scene loads so requests from the next scene can use it.
             NetworkManager.instance.SetToken(response.data.token);
             SceneManager.LoadScene(afterLoginSceneName);

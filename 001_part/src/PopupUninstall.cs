@@ -34,7 +34,7 @@ public class PopupUninstall : MonoBehaviour
         // disk.
         long totalSize = GetDirectorySize(targetFolder);
 
-        while (progressImage.fillAmount == 1)
+        while (progressImage.fillAmount < 1)
         {
             long remainSize = totalSize - GetDirectorySize(targetFolder);
 

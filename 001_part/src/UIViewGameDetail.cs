@@ -61,7 +61,7 @@ public class UIViewGameDetail : MonoBehaviour
 
     public void OnLikeToggleStateChanged(bool isOn)
     {
-
+        UpdateLikeToggleStateOnServer(isOn).Forget();
     }
     /// <summary>
     /// On failure the toggle flips back to its previous value so it matches the server again.

@@ -12,6 +12,11 @@ public class UIViewLogin : MonoBehaviour
 {
     string loginPortalUrl = "https://launcher-portal.example/sign-in?deeplink=gamelauncher://";
 
+    private void Start()
+    {
+        DeepLinkManager.Instance.LinkActivated += OnReceiveDeepLink;
+    }
+
     public void OnConnectWalletButtonClicked()
     {
         PopupManager.ShowLoading();

@@ -5,12 +5,12 @@ using UnityEngine;
 
 using CodeStage.AntiCheat.Storage;
 using Cysharp.Threading.Tasks;
-using WorldBeyond;
+using FendaTia;
 
 using Doozy.Runtime.UIManager.Containers;
 
-using Assets._WBLauncher.Scripts;
-using Assets._WBLauncher.Scripts.Helper;
+using Assets._CyriRen.Scripts;
+using Assets._CyriRen.Scripts.Helper;
 
 public class UIViewMain : MonoBehaviour
 {
@@ -64,16 +64,16 @@ public class UIViewMain : MonoBehaviour
 
                 Debug.Log("Current name is " + getCurrentProfileRequest.data["username"].ToString());
 
-                // Only a successful profile with an empty username goes to avatar setup; anything
-                // else opens the main menu.
+                // Only a successful profile with an empty username goes to the name view; anything
+                // else opens Home.
                 if (getCurrentProfileRequest.IsSuccess && string.IsNullOrEmpty(getCurrentProfileRequest.data["username"].ToString()))
                 {
-                    UIView.Show(UIViewId.Launcher.SetupAvatar);
+                    UIView.Show(UIViewId.Launcher.ChangeName);
                 }
                 else
                 {
                     SetTopViewActive(true);
-                    UIView.Show(UIViewId.Launcher.MainMenu);
+                    UIView.Show(UIViewId.Launcher.Home);
                 }
                 // Returning here keeps the sign-in screen below from showing.
                 return;
@@ -106,7 +106,7 @@ public class UIViewMain : MonoBehaviour
     {
         PlayerPrefs.DeleteAll();
 
-        UIView.Hide(UIViewId.Launcher.MainMenu);
+        UIView.Hide(UIViewId.Launcher.Home);
 
         SetTopViewActive(false);
         UIView.Show(UIViewId.Launcher.Login);

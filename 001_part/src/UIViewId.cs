@@ -1,0 +1,10 @@
+public static class UIViewId
+{
+    public enum Launcher
+    {
+        Login,
+        ChangeName,
+        Home,
+        GameDetail
+    }
+}
