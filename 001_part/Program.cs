@@ -114,9 +114,6 @@ public static class Program
                 case "quit":
                     quit = true;
                     break;
-                default:
-                    Console.WriteLine("unknown command: " + line);
-                    break;
             }
         }
         catch (Exception e)
@@ -128,11 +125,11 @@ public static class Program
 
     // "Type.member" or "Type[i].member": the i-th active component of that type, or for static
     // members none; a type with no active component is reached through its own static instance.
-    static (object, MemberInfo) Find(string path)
+    static (object, MemberInfo) Find(string path, int argCount = -1)
     {
         var match = Regex.Match(path, @"^(\w+)(?:\[(\d+)\])?\.(\w+)$");
         var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t => t.Name == match.Groups[1].Value);
-        var member = type.GetMember(match.Groups[3].Value, Members).First();
+        var member = type.GetMember(match.Groups[3].Value, Members).First(m => argCount < 0 || !(m is MethodInfo method) || method.GetParameters().Length == argCount);
         if (member is MethodBase { IsStatic: true } || member is FieldInfo { IsStatic: true }) return (null, member);
         var index = match.Groups[2].Success ? int.Parse(match.Groups[2].Value) : 0;
         var instances = SceneManager.roots.SelectMany(r => r.GetComponentsInChildren<Component>()).Where(type.IsInstanceOfType)
@@ -145,10 +142,10 @@ public static class Program
 
     static void Click(string path, string json)
     {
-        var (target, member) = Find(path);
+        var args = JArray.Parse(json);
+        var (target, member) = Find(path, args.Count);
         if (member is MethodInfo method)
         {
-            var args = JArray.Parse(json);
             method.Invoke(target, method.GetParameters().Select((p, i) => args[i].ToObject(p.ParameterType)).ToArray());
         }
         else if (Value(target, member) is UIToggle toggle)

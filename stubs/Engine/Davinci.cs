@@ -16,14 +16,13 @@ public class Davinci
     Image target;
     Texture2D loadingPlaceholder, errorPlaceholder;
     bool cached = true;
-    float fadeTime;
 
     public static Davinci get() => new Davinci();
 
     public Davinci load(string url) { this.url = url; return this; }
     public Davinci into(Image image) { target = image; return this; }
     public Davinci setCached(bool cached) { this.cached = cached; return this; }
-    public Davinci setFadeTime(float fadeTime) { this.fadeTime = fadeTime; return this; }
+    public Davinci setFadeTime(float fadeTime) => this;
     public Davinci setLoadingPlaceholder(Texture2D placeholder) { loadingPlaceholder = placeholder; return this; }
     public Davinci setErrorPlaceholder(Texture2D placeholder) { errorPlaceholder = placeholder; return this; }
 
@@ -48,6 +47,6 @@ public class Davinci
 
     void Show(Texture2D texture)
     {
-        if (target != null && texture != null) target.sprite = new Sprite { name = texture.name, texture = texture };
+        if (target != null && texture != null) target.sprite = new Sprite { name = texture.name };
     }
 }

@@ -111,7 +111,6 @@ namespace Doozy.Runtime.UIManager.Containers
 
         public void Hide()
         {
-            if (gameObject.transform.parent == null && !SceneManager.roots.Contains(gameObject)) return;
             Console.WriteLine($"popup {gameObject.name} hidden");
             Destroy(gameObject);
         }

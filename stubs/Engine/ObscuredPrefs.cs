@@ -12,10 +12,10 @@ namespace CodeStage.AntiCheat.Storage
 
         static string Key(string key) => "ObscuredPrefs." + key;
 
-        public static T Get<T>(string key, T defaultValue = default)
+        public static T Get<T>(string key)
         {
             var value = PlayerPrefs.GetString(Key(key), null);
-            return value == null ? defaultValue : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            return value == null ? default : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
 
         public static void Set<T>(string key, T value) =>

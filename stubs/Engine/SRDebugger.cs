@@ -16,25 +16,23 @@ namespace SRDebugger
 {
     public class IncrementAttribute : Attribute
     {
-        public readonly double Increment;
-        public IncrementAttribute(double increment) => Increment = increment;
+        public IncrementAttribute(double increment)
+        {
+        }
     }
 
     public class NumberRangeAttribute : Attribute
     {
-        public readonly double Min, Max;
-
         public NumberRangeAttribute(double min, double max)
         {
-            Min = min;
-            Max = max;
         }
     }
 
     public class SortAttribute : Attribute
     {
-        public readonly int SortPriority;
-        public SortAttribute(int priority) => SortPriority = priority;
+        public SortAttribute(int priority)
+        {
+        }
     }
 }
 

@@ -15,7 +15,6 @@ namespace Cysharp.Threading.Tasks
         readonly Task task;
         public UniTask(Task task) => this.task = task;
         public TaskAwaiter GetAwaiter() => (task ?? Task.CompletedTask).GetAwaiter();
-        internal Task AsTask() => task;
         public void Forget() => UniTaskExtensions.Log(task);
 
         public static UniTask Delay(int millisecondsDelay) => new UniTask(Task.Delay(millisecondsDelay));
@@ -70,9 +69,9 @@ namespace Cysharp.Threading.Tasks
 
     public struct UniTaskVoidMethodBuilder
     {
-        UniTaskMethodBuilder builder;
-        public static UniTaskVoidMethodBuilder Create() => new UniTaskVoidMethodBuilder { builder = UniTaskMethodBuilder.Create() };
-        public UniTaskVoid Task => new UniTaskVoid(builder.Task.AsTask());
+        AsyncTaskMethodBuilder builder;
+        public static UniTaskVoidMethodBuilder Create() => new UniTaskVoidMethodBuilder { builder = AsyncTaskMethodBuilder.Create() };
+        public UniTaskVoid Task => new UniTaskVoid(builder.Task);
         public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine => builder.Start(ref stateMachine);
         public void SetStateMachine(IAsyncStateMachine stateMachine) => builder.SetStateMachine(stateMachine);
         public void SetResult() => builder.SetResult();
