@@ -1,6 +1,6 @@
 // The start: it does the Unity player's part and no more. It builds in code the scenes that the
 // editor would hold (art is blank), runs the [RuntimeInitializeOnLoadMethod] methods and a frame loop
-// of about 60 frames a second on one thread, and takes typed commands in place of clicks and typing.
+// on one thread, and takes typed commands in place of clicks and typing.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -22,13 +22,15 @@ public sealed class Harness : IDisposable
     readonly Backend backend;
     Proc launcher;
 
-    public Harness()
+    public Harness() => backend = Backend.Start(Api = FreeUrl());
+
+    public static string FreeUrl()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
-        Api = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+        var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
         probe.Stop();
-        backend = Backend.Start(Api);
+        return url;
     }
 
     static string FindBin(string dir) => File.Exists(Path.Combine(dir, "PGLauncher.slnx")) ? Path.Combine(dir, "bin") : FindBin(Path.GetDirectoryName(dir.TrimEnd('/')));
@@ -55,6 +57,13 @@ public sealed class Harness : IDisposable
     {
         launcher?.Dispose();
         return launcher = new Proc(Path.Combine(Bin, "PG Launcher"), Dir, ["--api", Api, .. args]);
+    }
+
+    // Until the launcher's request has reached the back end.
+    public static void Eventually(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(50);
+        Assert.True(done());
     }
 
     public void Dispose()

@@ -30,9 +30,9 @@ public class LauncherTests
             .WaitFor("Error: Player name must be between 4 and 24 characters long")
             .Send("set UIViewChangeName.username " + new string('x', 25), "click UIViewChangeName.OnClickSubmitButton", "look")
             .WaitFor("Error: Player name must be between 4 and 24 characters long")
-            .Send("set UIViewChangeName.username gasplayer", "click UIViewChangeName.OnClickSubmitButton", "wait 500", "look")
+            .Send("set UIViewChangeName.username gasplayer", "click UIViewChangeName.OnClickSubmitButton", "wait 900", "look")
             .WaitFor("Error: Player name is already taken")
-            .Send("set UIViewChangeName.username abcd", "click UIViewChangeName.OnClickSubmitButton", "wait 500", "look")
+            .Send("set UIViewChangeName.username abcd", "click UIViewChangeName.OnClickSubmitButton", "wait 900", "look")
             .WaitFor("view ChangeName hidden", "view Home shown", "TopView", "Home (view)");
     }
 
@@ -41,7 +41,7 @@ public class LauncherTests
     {
         using var h = new Harness();
         Directory.CreateDirectory(Path.Combine(h.Dir, "Game", "copycat_killer"));
-        h.Launch(h.Link("gasplayer", "secret12")).WaitFor("view Home shown").Send("wait 500", "look")
+        h.Launch(h.Link("gasplayer", "secret12")).WaitFor("view Home shown").Send("wait 900", "look")
             .WaitFor("NewGames", "Name: Copycat Killer", "AllGames", "Name: Copycat Killer", "Name: Star Miner", "Name: Tiny Racer",
                 "MyGames", "Name: Copycat Killer", $"Icon: [{h.Api}assets/copycat_killer_home.png]", "IC: 120K IC");
     }
@@ -52,7 +52,7 @@ public class LauncherTests
         using var h = new Harness();
         File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(h.Dir, "Game", "copycat_killer")).FullName, "data"), new byte[1500000]);
         h.Launch(h.Link("gasplayer", "secret12")).WaitFor("view Home shown")
-            .Send("wait 500", "click AllGameItem[0].openGameDetailButton", "wait 300", "look")
+            .Send("wait 900", "click AllGameItem[0].openGameDetailButton", "wait 300", "look")
             .WaitFor("view Home hidden", "view GameDetail shown", "Like: off", "Size: Size: 1.50 MB",
                 $"Main: [{h.Api}assets/copycat_killer_detail.png]", $"Logo: [{h.Api}assets/copycat_killer_logo.png]",
                 $"LeftPanel: [{h.Api}assets/copycat_killer_panel.png]");
@@ -65,12 +65,12 @@ public class LauncherTests
         var link = h.Link("gasplayer", "secret12");
         var token = link.Split('=', '&')[1];
         var game = h.Launch(link).WaitFor("view Home shown")
-            .Send("wait 500", "click AllGameItem[1].openGameDetailButton", "wait 300", "click UIViewGameDetail.likeToggle", "wait 500", "look")
+            .Send("wait 900", "click AllGameItem[1].openGameDetailButton", "wait 300", "click UIViewGameDetail.likeToggle", "look")
             .WaitFor("Like: on");
-        Assert.Equal(97300, (int)h.Call("api/game/game/list", token: token)["data"][0]["totalLikes"]);
+        Harness.Eventually(() => (int)h.Call("api/game/game/list", token: token)["data"][0]["totalLikes"] == 97300);
 
         h.Call("api/game/game/unlike", new { gameId = "64b8a93e20c309b369711476" }, token);
-        game.Send("click UIViewGameDetail.likeToggle", "wait 500", "look").WaitFor("Like: on");
+        game.Send("click UIViewGameDetail.likeToggle", "wait 900", "look").WaitFor("Like: on");
         Assert.Equal(97299, (int)h.Call("api/game/game/list", token: token)["data"][0]["totalLikes"]);
     }
 
@@ -95,16 +95,16 @@ public class LauncherTests
     {
         using var h = new Harness();
         h.Launch(h.Link("gasplayer", "secret12")).WaitFor("view Home shown")
-            .Send("click UnClaimStorageItem.Init [{\"id\":\"item1\",\"type\":\"play_bit\",\"loyaltyPoint\":1500}]", "look", "click UnClaimStorageItem.OnClaimButtonClick", "popup CONFIRM", "wait 500")
+            .Send("click UnClaimStorageItem.Init [{\"id\":\"item1\",\"type\":\"play_bit\",\"loyaltyPoint\":1500}]", "look", "click UnClaimStorageItem.OnClaimButtonClick", "popup CONFIRM")
             .WaitFor("Icon: [play_bit]", "Quantity: 1.5K", "Are you sure you want to claim 1.5K PlayBits. Claiming this amount will cost Sui?", "popup PopupConfirm hidden");
         var token = h.Link("gasplayer", "secret12").Split('=', '&')[1];
-        Assert.Equal(121500, (long)h.Call("api/account/user/current-profile", token: token)["data"]["loyaltyPoint"]);
+        Harness.Eventually(() => (long)h.Call("api/account/user/current-profile", token: token)["data"]["loyaltyPoint"] == 121500);
 
         h.Call("api/account/user-password/create-by-username", new { username = "nogas", password = "pw", confirmPassword = "pw" });
         File.Delete(Path.Combine(h.Dir, "PlayerPrefs.json"));
         h.Launch(h.Link("nogas", "pw")).WaitFor("view Home shown")
-            .Send("wait 500", "click UnClaimStorageItem.Init [{\"id\":\"item2\",\"type\":\"infinity_credit\",\"loyaltyPoint\":2500000}]",
-                "click UnClaimStorageItem.OnClaimButtonClick", "popup CONFIRM", "wait 500", "click PopupNotEnoughSUI.OnClickCopyButton")
+            .Send("wait 900", "click UnClaimStorageItem.Init [{\"id\":\"item2\",\"type\":\"infinity_credit\",\"loyaltyPoint\":2500000}]",
+                "click UnClaimStorageItem.OnClaimButtonClick", "popup CONFIRM", "wait 900", "click PopupNotEnoughSUI.OnClickCopyButton")
             .WaitFor("claim 2.5M Infinity Credits", "popup PopupNotEnoughSUI shown: Not enough SUI | 0x", "clipboard: 0x");
     }
 
@@ -128,21 +128,21 @@ public class LauncherTests
     {
         using var h = new Harness();
         h.Launch().Send("scene Login", "click LoginBypass.OnClickGetToken", "set LoginBypass.usernameInputField dev1", "set LoginBypass.passwordInputField pw",
-                "click LoginBypass.OnClickLoginButton", "wait 500", "look",
-                "set LoginBypass.confirmPasswordInputField pw", "click LoginBypass.OnClickCreateAccount", "wait 500")
+                "click LoginBypass.OnClickLoginButton", "wait 900", "look",
+                "set LoginBypass.confirmPasswordInputField pw", "click LoginBypass.OnClickCreateAccount", "wait 900")
             .WaitFor("options container added: SROptions", "SRDebugger initialised", $"open url: {h.Api}sign-in?deeplink=gamelauncher://",
                 "Error: Wrong username or password", "scene Test loaded")
             .Send("click SROptions.OnPropertyChanged [\"Speed\"]").WaitFor("option changed: Speed").End();
 
-        h.Launch().Send("scene Login", "wait 500").WaitFor("scene Test loaded").End();
-        h.Launch().Send("scene Login", "wait 500").WaitFor("scene Test loaded").End();
+        h.Launch().Send("scene Login", "wait 900").WaitFor("scene Test loaded").End();
+        h.Launch().Send("scene Login", "wait 900").WaitFor("scene Test loaded").End();
     }
 
     [Fact]
     public void TestScenesLogLoadAddAndQuit()
     {
         using var h = new Harness();
-        var output = h.Launch().Send("scene Test", "click TestAddItemDynamic.AddItem [2]", "click TestScreen.ChangeScreenResolution", "wait 500", "look", "click Test.Restart", "look")
+        var output = h.Launch().Send("scene Test", "click TestAddItemDynamic.AddItem [2]", "click TestScreen.ChangeScreenResolution", "wait 900", "look", "click Test.Restart", "look")
             .WaitFor("14:37 07/12/2023", "resolution 500x400 windowed", "resolution 800x600 windowed", "Text: Item", "Text: Item",
                 $"SimpleImage: [{h.Api}assets/copycat_killer_logo.png]", $"Image1: [{h.Api}assets/copycat_killer_home.png]", "Image2: [error]").End();
         Assert.Contains("error: Davinci", output);

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using FendaTia;
 using Xunit;
@@ -18,10 +16,7 @@ public class RuleTests
     [Fact]
     public async Task NoServerListeningGivesAFailedRespondWithItsMessage()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        NetworkManager.apiUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-        probe.Stop();
+        NetworkManager.apiUrl = Harness.FreeUrl();
 
         var respond = await NetworkManager.SendPostRequest<RespondData<RefreshTokenData>>("api/account/auth/refresh-token", new Dictionary<string, object>(), 2);
 
