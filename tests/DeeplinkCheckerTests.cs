@@ -1,5 +1,4 @@
 using System.IO;
-using System.Threading;
 using Xunit;
 
 public class DeeplinkCheckerTests
@@ -19,8 +18,8 @@ public class DeeplinkCheckerTests
 
         var link = "gamelauncher://?token=a\"b\\\"c d&refreshToken=e\\\\";
         Assert.Contains("Launch new instance", new Proc(checker, h.Dir, [link]).End());
-        Thread.Sleep(500);
-        Assert.Equal(link, File.ReadAllText(Path.Combine(h.Dir, "received")));
+        var received = Path.Combine(h.Dir, "received");
+        Harness.Eventually(() => File.Exists(received) && File.ReadAllText(received) == link);
 
         File.Copy("/bin/sleep", Path.Combine(h.Dir, "PG Launcher"));
         using var running = new Proc(Path.Combine(h.Dir, "PG Launcher"), h.Dir, ["30"]);
