@@ -59,7 +59,7 @@ public sealed class Harness : IDisposable
         return launcher = new Proc(Path.Combine(Bin, "PG Launcher"), Dir, ["--api", Api, .. args]);
     }
 
-    // Until the launcher's request has reached the back end.
+    // Asks again, for 5 s at most, until done holds.
     public static void Eventually(Func<bool> done)
     {
         for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(50);
