@@ -44,6 +44,7 @@ public class LauncherTests
         h.Launch(h.Link("gasplayer", "secret12")).WaitFor("view Home shown").Send("wait 900", "look")
             .WaitFor("NewGames", "Name: Copycat Killer", "AllGames", "Name: Copycat Killer", "Name: Star Miner", "Name: Tiny Racer",
                 "MyGames", "Name: Copycat Killer", $"Icon: [{h.Api}assets/copycat_killer_home.png]", "IC: 120K IC");
+        Assert.DoesNotContain("exception", h.Launch("--api", Harness.FreeUrl(), "gamelauncher://?token=a&refreshToken=b").WaitFor("view Home shown").Send("wait 900").End());
     }
 
     [Fact]
@@ -119,7 +120,7 @@ public class LauncherTests
             .WaitFor("popup PopupUninstalling shown", "Progress: [] 0.00", "Label: Uninstalling.\n");
         File.Delete(Path.Combine(folder, "a"));
         game.Send("wait 1000", "look").WaitFor("Progress: [] 0.50", "Label: Uninstalling..");
-        File.Delete(Path.Combine(folder, "b"));
+        Directory.Delete(folder, true);
         game.WaitFor("popup PopupUninstalling hidden");
     }
 

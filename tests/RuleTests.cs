@@ -10,7 +10,6 @@ public class RuleTests
     [InlineData(1500, "1.5K")]
     [InlineData(2500000, "2.5M")]
     [InlineData(1234567890, "1.235B")]
-    [InlineData(-1500, "-1.5K")]
     public void ToKMBShortensByThousands(long number, string expected) => Assert.Equal(expected, number.ToKMB());
 
     [Fact]

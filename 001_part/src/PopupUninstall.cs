@@ -52,9 +52,8 @@ public class PopupUninstall : MonoBehaviour
     long GetDirectorySize(string folderPath)
     {
         DirectoryInfo diretoryPath = new DirectoryInfo(folderPath);
-        // Sums files in every subfolder; throws DirectoryNotFoundException if the folder does not
-        // exist.
-        return diretoryPath.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length);
+        // Sums files in every subfolder; a folder that is gone holds nothing.
+        return !diretoryPath.Exists ? 0 : diretoryPath.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length);
     }
     private async UniTaskVoid PlayUninstallingTextAnimation()
     {

@@ -22,7 +22,7 @@ using UnityEngine;
 /// 
 /// The class will be detected at startup and automatically added to the options
 /// </example>
-public class SROptions : MonoBehaviour, INotifyPropertyChanged
+public class SROptions : INotifyPropertyChanged
 {
     /// <summary>
     /// Provides access to the current options instance.

@@ -44,7 +44,7 @@ public class UIViewHome : MonoBehaviour
     private List<AllGameItem> listMyGameItem;
     [SerializeField]
     private CyriRenData laucherData;
-    private List<GameData> listGameData;
+    private List<GameData> listGameData = new List<GameData>();
     private void Awake()
     {
         listAllGameItem = new List<AllGameItem>();
@@ -113,9 +113,8 @@ public class UIViewHome : MonoBehaviour
                 ga.SetData(gameData);
                 ga.openGameDetailButton.onClickEvent.AddListener(async () =>
                 {
-                    // Looks up the item by its index in listGameData, so this relies on
-                    // listAllGameItem being in the same order.
-                    await ShowGameDetailView(listAllGameItem[listGameData.IndexOf(gameData)]);
+                    // The all-games item of this game id; a game added by a reload has none.
+                    await ShowGameDetailView(listAllGameItem.Find(item => item.gameData.id == gameData.id) ?? ga);
                 });
             }
         });

@@ -62,7 +62,8 @@ public class UIViewMain : MonoBehaviour
 
                 var getCurrentProfileRequest = await ApiHelper.GetCurrentProfile();
 
-                Debug.Log("Current name is " + getCurrentProfileRequest.data["username"].ToString());
+                if (getCurrentProfileRequest.IsSuccess)
+                    Debug.Log("Current name is " + getCurrentProfileRequest.data["username"].ToString());
 
                 // Only a successful profile with an empty username goes to the name view; anything
                 // else opens Home.
