@@ -53,7 +53,7 @@ public class PopupUninstall : MonoBehaviour
     {
         DirectoryInfo diretoryPath = new DirectoryInfo(folderPath);
         // Sums files in every subfolder; a folder that is gone holds nothing.
-        return !diretoryPath.Exists ? 0 : diretoryPath.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length);
+        return diretoryPath.Exists ? diretoryPath.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length) : 0;
     }
     private async UniTaskVoid PlayUninstallingTextAnimation()
     {
