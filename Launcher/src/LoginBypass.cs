@@ -128,11 +128,11 @@ public class LoginBypass : MonoBehaviour
         }
     }
 
-    private void ShowErrorMessage(string messsage)
+    private void ShowErrorMessage(string message)
     {
         // The label is visible only while there is a message to show.
-        errorLabel.gameObject.SetActive(!string.IsNullOrEmpty(messsage));
-        errorLabel.text = messsage;
+        errorLabel.gameObject.SetActive(!string.IsNullOrEmpty(message));
+        errorLabel.text = message;
     }
 
     public void OnClickGetToken()

@@ -31,15 +31,15 @@ public class UIViewLogin : MonoBehaviour
         PopupManager.HideLoading();
     }
 
-    public void OnReceiveDeepLink(LinkActivation linkAcivation)
+    public void OnReceiveDeepLink(LinkActivation linkActivation)
     {
         // Both tokens are required; without them, only the loading popup is hidden.
-        if (linkAcivation.QueryString.ContainsKey("token") && linkAcivation.QueryString.ContainsKey("refreshToken"))
+        if (linkActivation.QueryString.ContainsKey("token") && linkActivation.QueryString.ContainsKey("refreshToken"))
         {
             // The refresh token is saved with ObscuredPrefs, and the access token goes to
             // NetworkManager.
-            ObscuredPrefs.Set("refreshToken", linkAcivation.QueryString["refreshToken"]);
-            NetworkManager.instance.SetToken(linkAcivation.QueryString["token"]);
+            ObscuredPrefs.Set("refreshToken", linkActivation.QueryString["refreshToken"]);
+            NetworkManager.instance.SetToken(linkActivation.QueryString["token"]);
             CheckToShowChangeNameView().Forget();
         }
 
