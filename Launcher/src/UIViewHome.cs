@@ -62,7 +62,7 @@ public class UIViewHome : MonoBehaviour
 
     public async UniTaskVoid UpdateProfileData()
     {
-        var respondData = await NetworkManager.SendGetRequest<RespondJTokenData>($"api/account/user/current-profile");
+        var respondData = await NetworkManager.SendGetRequest<RespondJTokenData>("api/account/user/current-profile");
         if (respondData.IsSuccess)
         {
             ic.text = $"{respondData.data.Value<long>("loyaltyPoint").ToKMB()} IC";
@@ -82,18 +82,18 @@ public class UIViewHome : MonoBehaviour
         {
             return;
         }
-        string[] currentGameCode = Directory.GetDirectories(targetDir);
-        for (int i = 0; i < currentGameCode.Length; i++)
+        string[] installedGameCodes = Directory.GetDirectories(targetDir);
+        for (int i = 0; i < installedGameCodes.Length; i++)
         {
-            DirectoryInfo d = new DirectoryInfo(currentGameCode[i]);
+            DirectoryInfo d = new DirectoryInfo(installedGameCodes[i]);
             // Full paths are replaced by folder names so they can be compared with the game codes.
-            currentGameCode[i] = d.Name;
+            installedGameCodes[i] = d.Name;
         }
 
         // The group stays hidden when nothing is installed.
-        myGameGroup.SetActive(!(currentGameCode == null || currentGameCode.Length == 0));
+        myGameGroup.SetActive(!(installedGameCodes == null || installedGameCodes.Length == 0));
 
-        if (currentGameCode == null || currentGameCode.Length == 0)
+        if (installedGameCodes == null || installedGameCodes.Length == 0)
         {
             return;
         }
@@ -106,15 +106,15 @@ public class UIViewHome : MonoBehaviour
         listMyGameItem.Clear();
         listGameData.ForEach((gameData) =>
         {
-            if (currentGameCode.Contains(gameData.code))
+            if (installedGameCodes.Contains(gameData.code))
             {
-                var ga = Instantiate(myGameItemPrefab, listMyGameContainer);
-                listMyGameItem.Add(ga);
-                ga.SetData(gameData);
-                ga.openGameDetailButton.onClickEvent.AddListener(async () =>
+                var gameItem = Instantiate(myGameItemPrefab, listMyGameContainer);
+                listMyGameItem.Add(gameItem);
+                gameItem.SetData(gameData);
+                gameItem.openGameDetailButton.onClickEvent.AddListener(async () =>
                 {
                     // The all-games item of this game id; a game added by a reload has none.
-                    await ShowGameDetailView(listAllGameItem.Find(item => item.gameData.id == gameData.id) ?? ga);
+                    await ShowGameDetailView(listAllGameItem.Find(item => item.gameData.id == gameData.id) ?? gameItem);
                 });
             }
         });
@@ -220,14 +220,14 @@ public class UIViewHome : MonoBehaviour
     {
 
         // The public list comes first; when signed in, the account list replaces it.
-        var respond = await NetworkManager.SendGetRequest<RespondData<List<GameData>>>($"api/game/game/list-public-game");
+        var respond = await NetworkManager.SendGetRequest<RespondData<List<GameData>>>("api/game/game/list-public-game");
         if (respond.IsSuccess)
         {
             listGameData = respond.data;
         }
         if (NetworkManager.instance.IsAuthenticated)
         {
-            respond = await NetworkManager.SendGetRequest<RespondData<List<GameData>>>($"api/game/game/list");
+            respond = await NetworkManager.SendGetRequest<RespondData<List<GameData>>>("api/game/game/list");
             if (respond.IsSuccess)
             {
                 listGameData = respond.data;

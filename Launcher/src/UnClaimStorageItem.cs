@@ -56,10 +56,10 @@ public class UnClaimStorageItem : MonoBehaviour
     private async UniTaskVoid ShowConfirmPopup()
     {
         // Only the second button (CONFIRM) starts the reclaim; CANCEL just closes the popup.
-        await PopupManager.ShowConfirmPopup("CONFIRMATION", $"Are you sure you want to claim {data.loyaltyPoint.ToKMB()} {(data.type.Equals("play_bit") ? $"PlayBits" : $"Infinity Credits")}. Claiming this amount will cost Sui?", "CANCEL", null, "CONFIRM", () => { ShowErrorPopup().Forget(); });
+        await PopupManager.ShowConfirmPopup("CONFIRMATION", $"Are you sure you want to claim {data.loyaltyPoint.ToKMB()} {(data.type.Equals("play_bit") ? "PlayBits" : "Infinity Credits")}. Claiming this amount will cost Sui?", "CANCEL", null, "CONFIRM", () => { ClaimItem().Forget(); });
     }
 
-    private async UniTaskVoid ShowErrorPopup()
+    private async UniTaskVoid ClaimItem()
     {
         var respondData = await ReclaimItem(data.id);
         if (respondData.IsSuccess)
