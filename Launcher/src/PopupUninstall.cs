@@ -39,7 +39,7 @@ public class PopupUninstall : MonoBehaviour
             long remainSize = totalSize - GetDirectorySize(targetFolder);
 
             // For example, 100 MB at start with 40 MB still present gives 60 / 100 = 0.6.
-            progressImage.fillAmount = ((float)remainSize) / ((float)totalSize);
+            progressImage.fillAmount = (float)remainSize / totalSize;
 
             await UniTask.Delay(500);
         }
@@ -51,9 +51,9 @@ public class PopupUninstall : MonoBehaviour
 
     long GetDirectorySize(string folderPath)
     {
-        DirectoryInfo diretoryPath = new DirectoryInfo(folderPath);
+        DirectoryInfo directory = new DirectoryInfo(folderPath);
         // Sums files in every subfolder; a folder that is gone holds nothing.
-        return diretoryPath.Exists ? diretoryPath.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length) : 0;
+        return directory.Exists ? directory.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length) : 0;
     }
     private async UniTaskVoid PlayUninstallingTextAnimation()
     {
@@ -65,7 +65,7 @@ public class PopupUninstall : MonoBehaviour
             await UniTask.Delay(TimeSpan.FromSeconds(1), false, PlayerLoopTiming.Update);
             uninstallingLabel.text = "Uninstalling" + dots[index];
             // Cycles 0, 1, 2 so the label shows one, two, then three dots.
-            index = (index + 1) % 3;
+            index = (index + 1) % dots.Length;
         }
     }
 }

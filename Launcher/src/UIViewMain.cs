@@ -46,10 +46,10 @@ public class UIViewMain : MonoBehaviour
 
             string url = "api/account/auth/refresh-token";
 
-            var data = new Dictionary<string, object>();
+            var data = new Dictionary<string, object>
             {
-                data.Add("token", refreshToken);
-            }
+                { "token", refreshToken }
+            };
             var respond = await NetworkManager.SendPostRequest<RespondData<RefreshTokenData>>(url, data);
 
             if (respond != null && respond.IsSuccess)
